@@ -1,0 +1,10 @@
+namespace FendaVia.Em2s.TimeSeries
+{
+    /// <summary>
+    /// None is the only member, so default(SystemQuantities) is None.
+    /// </summary>
+    enum SystemQuantities
+    {
+        None
+    }
+}
