@@ -66,7 +66,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data acquisition was canceled;.
+        ///   Looks up a localized string similar to The data acquisition of &apos;{0}&apos; was canceled..
         /// </summary>
         internal static string DataConnectorAcquisitionCanceled {
             get {
@@ -75,7 +75,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The acquisition context source &apos;{0}&apos; already has a reported error..
+        ///   Looks up a localized string similar to The acquisition context source already has a reported error..
         /// </summary>
         internal static string DataConnectorAcquisitionContextReportErrorTwice {
             get {
@@ -84,7 +84,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The acquisition context source &apos;{0}&apos; not exist..
+        ///   Looks up a localized string similar to The acquisition context source does not exist..
         /// </summary>
         internal static string DataConnectorAcquisitionContextReportErrorUnknownSource {
             get {
@@ -93,7 +93,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The acquisition of &apos;{0}&apos; with status &apos;{1}&apos; from {2} to {3} has failed..
+        ///   Looks up a localized string similar to The acquisition of &apos;{0}&apos; has failed..
         /// </summary>
         internal static string DataConnectorAcquisitionFailed {
             get {
@@ -102,7 +102,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data acquisition was faulted:.
+        ///   Looks up a localized string similar to The data acquisition of the time series &apos;{0}&apos; (Id: {1}, Mnemonic: {2}) was faulted: {3}.
         /// </summary>
         internal static string DataConnectorAcquisitionFaultedTimeSeriesErrors {
             get {
@@ -111,7 +111,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data acquisition has one or more errors..
+        ///   Looks up a localized string similar to The data acquisition of &apos;{0}&apos; (Id: {1}, Mnemonic: {2}) has one or more errors:.
         /// </summary>
         internal static string DataConnectorAcquisitionHasErrors {
             get {
@@ -120,7 +120,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data acquisition has one or more warnings..
+        ///   Looks up a localized string similar to The data acquisition of &apos;{0}&apos; (Id: {1}, Mnemonic: {2}) has one or more warnings:.
         /// </summary>
         internal static string DataConnectorAcquisitionHasWarnings {
             get {
@@ -129,7 +129,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to An data acquisition is already in progress..
+        ///   Looks up a localized string similar to A data acquisition of &apos;{0}&apos; is already in progress..
         /// </summary>
         internal static string DataConnectorAcquisitionInProgress {
             get {
@@ -138,7 +138,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data acquisition has one or more warnings or errors:.
+        ///   Looks up a localized string similar to  - {0}.
         /// </summary>
         internal static string DataConnectorAcquisitionWarningErrorList {
             get {
@@ -147,7 +147,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector end acquisition from {0} to {1}..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; end acquisition in {1} ms: {2} data samples, {3} acquired time series, {4} faulted time series..
         /// </summary>
         internal static string DataConnectorEndAcquisition {
             get {
@@ -156,7 +156,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; end acquisition: {1}..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; end acquisition: {1} of {2} time series acquired, {3} data samples from {4:u} to {5:u}, in {6} ms (Id: {7}, Mnemonic: {8})..
         /// </summary>
         internal static string DataConnectorEndAcquisitionDetails {
             get {
@@ -165,7 +165,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector doesn&apos;t have any activated source to acquire..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; (Id: {1}) doesn&apos;t have any activated source to acquire..
         /// </summary>
         internal static string DataConnectorNoActivedSources {
             get {
@@ -174,7 +174,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector acquisition option doesn&apos;t contain any source to acquire..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; (Id: {1}) acquisition option doesn&apos;t contain any source to acquire..
         /// </summary>
         internal static string DataConnectorNoSourcesInOption {
             get {
@@ -183,7 +183,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector doesn&apos;t have any source to acquire..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; (Id: {1}) doesn&apos;t have any source to acquire until {2:u}..
         /// </summary>
         internal static string DataConnectorNoSourcesToAcquire {
             get {
@@ -192,7 +192,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector doesn&apos;t implement the method &apos;CreateAcquisitionTaskProvider&apos;..
+        ///   Looks up a localized string similar to The data connector doesn&apos;t implement the method &apos;OnAcquire&apos;..
         /// </summary>
         internal static string DataConnectorOnAcquireMethodNotImplemented {
             get {
@@ -201,7 +201,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The data connector start acquisition from {0} to {1}..
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; start acquisition from {1:u} to {2:u}..
         /// </summary>
         internal static string DataConnectorStartAcquisition {
             get {
@@ -210,7 +210,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to  until {0}.
+        ///   Looks up a localized string similar to The data connector &apos;{0}&apos; start acquisition until {1:u}..
         /// </summary>
         internal static string DataConnectorStartAcquisitionUntil {
             get {
@@ -219,7 +219,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to One or more samples are received outside the interval &apos;{1}&apos; of the source &apos;{0}&apos;:.
+        ///   Looks up a localized string similar to {0} data samples are received outside the interval {6:u} to {7:u} of the source &apos;{1}&apos; (Id: {2}, Mnemonic: {3}) of the data connector &apos;{5}&apos; (Id: {4})..
         /// </summary>
         internal static string DataSamplesOutsideOfAcquisitionInterval {
             get {
@@ -228,7 +228,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Unable to retrieve the time of the last received value for the time series &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Unable to retrieve the time of the last received value: the source is not attached to a time series..
         /// </summary>
         internal static string UnableToRetrieveTimeOfLastReceivedValue {
             get {
@@ -237,7 +237,7 @@ namespace FendaVia.Em2s {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Unable to retrieve value of missing acquired data sample at {0:u} for the time series &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Unable to retrieve the value of a missing acquired data sample..
         /// </summary>
         internal static string UnableToRetrieveValueOfMissingAcquiredDataSample {
             get {

@@ -300,7 +300,7 @@ namespace FendaVia.Em2s
 
             // Every source passed in must belong to this instance by reference. A source bound to
             // an equal but separately loaded connector is rejected.
-            Contract.Requires<ArgumentException>(Contract.ForAll(options.TimeSeriesSources, timeSeriesSource => ReferenceEquals(timeSeriesSource.Source.DataConnector, this)));
+            ContractReboot.Requires<ArgumentException>(Contract.ForAll(options.TimeSeriesSources, timeSeriesSource => ReferenceEquals(timeSeriesSource.Source.DataConnector, this)));
 
             // Only the flag check and set are locked, not the whole acquisition. A concurrent call
             // fails immediately instead of waiting. The flag is cleared in AcquireInternalAsync.

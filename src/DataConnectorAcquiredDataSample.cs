@@ -22,7 +22,7 @@ namespace FendaVia.Em2s {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
             // Times here are local to the source and carry no zone; conversion to UTC happens
             // later, in ConvertToDataSample, where the caller supplies the UTC time.
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
             this.time = time;
 
@@ -45,7 +45,7 @@ namespace FendaVia.Em2s {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
             ValidationHelper.IsNotNull(tags);
             ValidationHelper.IsUtcDateTime(updatedTime);
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
             this.time = time;
 
@@ -139,7 +139,7 @@ namespace FendaVia.Em2s {
         /// <param name="value">Value of the <see cref="DataSample"/>.</param>
         public DataConnectorAcquiredDataSample(DateTime time, TValue value) : this(time, value, true) {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace FendaVia.Em2s {
         /// <param name="quality"><see cref="Quality"/>.</param>
         public DataConnectorAcquiredDataSample(DateTime time, TValue value, Boolean isValid, DataSampleQuality quality = DataSampleQuality.Good) : base(time, isValid, false, false, DataSampleStatus.Raw, quality, Enumerable.Empty<KeyValuePair<String, String>>(), DateTimeHelper.UtcNowPrecise) {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
             Value = value;
         }
@@ -171,7 +171,7 @@ namespace FendaVia.Em2s {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
             ValidationHelper.IsNotNull(status);
             ValidationHelper.IsNotNull(tags);
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
             Value = value;
         }
@@ -181,9 +181,9 @@ namespace FendaVia.Em2s {
         /// </summary>
         /// <param name="time">Time of the <see cref="DataSample"/> as <see cref="DateTimeKind.Unspecified"/>.</param>
         /// <param name="isValid">Is valid.</param>
-        private protected DataConnectorAcquiredDataSample(DateTime time, Boolean isValid) : base(time, isValid, true) {
+        private protected DataConnectorAcquiredDataSample(DateTime time, Boolean isValid, DataSampleQuality quality = DataSampleQuality.Good) : base(time, isValid, true, quality) {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace FendaVia.Em2s {
         /// <returns>A <see cref="DataConnectorAcquiredDataSample{TValue}"/> representing a data missing at a specified time.</returns>
         public static DataConnectorAcquiredDataSample<TValue> CreateMissing(DateTime time) {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
             return CreateMissing(time, isValid: true);
         }
@@ -229,9 +229,9 @@ namespace FendaVia.Em2s {
         /// <returns>A <see cref="DataConnectorAcquiredDataSample{TValue}"/> representing a data missing at a specified time.</returns>
         public static DataConnectorAcquiredDataSample<TValue> CreateMissing(DateTime time, Boolean isValid, DataSampleQuality quality = DataSampleQuality.Good) {
             ValidationHelper.HasNoMillisecond(time, nameof(time));
-            Contract.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
+            ContractReboot.Requires<ArgumentException>(time.Kind == DateTimeKind.Unspecified);
 
-            return new DataConnectorAcquiredDataSample<TValue>(time, isValid);
+            return new DataConnectorAcquiredDataSample<TValue>(time, isValid, quality);
         }
 
         /// <summary>

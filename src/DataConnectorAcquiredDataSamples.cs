@@ -29,7 +29,7 @@ namespace FendaVia.Em2s {
             ValidationHelper.IsNotNull(timeSeries);
             // The Source property casts to this interface, so this check keeps that cast from
             // failing.
-            Contract.Requires<ArgumentException>(timeSeries.Source is IDataConnectorTimeSeriesSource);
+            ContractReboot.Requires<ArgumentException>(timeSeries.Source is IDataConnectorTimeSeriesSource);
             ValidationHelper.IsGreaterThan(dataSamples.Count, 0);
             ValidationHelper.AllItemsAreNotNull(dataSamples);
             
@@ -115,7 +115,7 @@ namespace FendaVia.Em2s {
             // Stricter than the base check: the source must match TValue so the typed Source cast
             // holds.
             ValidationHelper.IsNotNull(timeSeries);
-            Contract.Requires<ArgumentException>(timeSeries.Source is TimeSeriesDataConnectorSource<TValue>);
+            ContractReboot.Requires<ArgumentException>(timeSeries.Source is TimeSeriesDataConnectorSource<TValue>);
             ValidationHelper.IsGreaterThan(dataSamples.Count, 0);
             ValidationHelper.AllItemsAreNotNull(dataSamples);
         }

@@ -18,7 +18,7 @@ namespace FendaVia.Em2s {
         #region Internal constructors
         internal DataConnectorAcquisitionContextTimeSeries(TimeSeriesBase timeSeries, DateTime startTime, DateTime endTime) {
             ValidationHelper.IsNotNull(timeSeries);
-            Contract.Requires<ArgumentException>(timeSeries.Source is IDataConnectorTimeSeriesSource);
+            ContractReboot.Requires<ArgumentException>(timeSeries.Source is IDataConnectorTimeSeriesSource);
             ValidationHelper.IsUtcDateTime(startTime);
             ValidationHelper.HasNoMillisecond(startTime);
             ValidationHelper.IsUtcDateTime(endTime);

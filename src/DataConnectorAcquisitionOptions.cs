@@ -22,7 +22,7 @@ namespace FendaVia.Em2s {
         /// <param name="endTime">End time of the acquisition time window.</param>
         public DataConnectorAcquisitionOptions(DateTime? startTime, DateTime endTime) : this(startTime, endTime, CancellationToken.None) {
             // A null start means the window has no lower bound.
-            Contract.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
+            ContractReboot.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
             ValidationHelper.IsUtcDateTime(startTime);
             ValidationHelper.HasNoMillisecond(startTime);
             ValidationHelper.IsUtcDateTime(endTime);
@@ -35,8 +35,8 @@ namespace FendaVia.Em2s {
         /// <param name="startTime">Start time of the acquisition time window.</param>
         /// <param name="endTime">End time of the acquisition time window.</param>
         /// <param name="cancellationToken">Cancellation token.</param>
-        public DataConnectorAcquisitionOptions(DateTime? startTime, DateTime endTime, CancellationToken cancellationToken) : this(startTime, endTime, cancellationToken, Progress.None) {
-            Contract.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
+        public DataConnectorAcquisitionOptions(DateTime? startTime, DateTime endTime, CancellationToken cancellationToken) : this(startTime, endTime, cancellationToken, FendaVia.Em2s.Progress.None) {
+            ContractReboot.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
             ValidationHelper.IsUtcDateTime(startTime);
             ValidationHelper.HasNoMillisecond(startTime);
             ValidationHelper.IsUtcDateTime(endTime);
@@ -51,7 +51,7 @@ namespace FendaVia.Em2s {
         /// <param name="cancellationToken">Cancellation token.</param>
         /// <param name="progress">Processing progress.</param>
         public DataConnectorAcquisitionOptions(DateTime? startTime, DateTime endTime, CancellationToken cancellationToken, IProgress progress) : base(startTime, endTime, cancellationToken, progress) {
-            Contract.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
+            ContractReboot.Requires<ArgumentOutOfRangeException>(startTime == null || startTime.Value <= endTime);
             ValidationHelper.IsUtcDateTime(startTime);
             ValidationHelper.HasNoMillisecond(startTime);
             ValidationHelper.IsUtcDateTime(endTime);

@@ -102,7 +102,7 @@ namespace FendaVia.Em2s.Execution
         protected ReadOnlyCollection<string> Errors { get { return errorsCollection; } }
 
         /// <inheritdoc/>
-        public object TryGetService(Type serviceType) => ((IServiceProvider)executionContext).TryGetService(serviceType);
+        public object GetService(Type serviceType) => ((IServiceProvider)executionContext).GetService(serviceType);
 
         /// <inheritdoc/>
         public void ReportWarning(string message, params object[] args)

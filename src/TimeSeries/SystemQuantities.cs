@@ -3,7 +3,7 @@ namespace FendaVia.Em2s.TimeSeries
     /// <summary>
     /// None is the only member, so default(SystemQuantities) is None.
     /// </summary>
-    enum SystemQuantities
+    public enum SystemQuantities
     {
         None
     }
