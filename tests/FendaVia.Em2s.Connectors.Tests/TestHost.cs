@@ -99,3 +99,10 @@ public sealed class TestHost
         return connector.Acquire(this.Context, options);
     }
 }
+
+public sealed class ListProgress : IProgress
+{
+    public List<string> Messages { get; } = [];
+
+    public void Report(string message) => this.Messages.Add(message);
+}
