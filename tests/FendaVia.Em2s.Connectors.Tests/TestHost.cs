@@ -1,3 +1,4 @@
+using System.Diagnostics.Metrics;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.ExecutionHost;
 using FendaVia.Em2s.TimeSeries;
@@ -86,6 +87,30 @@ public sealed class TestHost
 
         this.Services.GetRequiredService<EntityStore>().Add(series);
         return series;
+    }
+
+    public ConnectorStatus StoredStatus(Connector connector) => this.Services.GetRequiredService<IConnectorStatusService>().GetConnectorStatusAsync(connector).Result;
+
+    /// <summary>
+    /// Reads the connector gauges of this host's meter, by instrument name.
+    /// </summary>
+    public Dictionary<string, double> ReadGauges()
+    {
+        var values = new Dictionary<string, double>();
+        var meterFactory = this.Services.GetRequiredService<IMeterFactory>();
+        using var listener = new MeterListener();
+        listener.InstrumentPublished = (instrument, meterListener) =>
+        {
+            if (ReferenceEquals(instrument.Meter.Scope, meterFactory))
+            {
+                meterListener.EnableMeasurementEvents(instrument);
+            }
+        };
+        listener.SetMeasurementEventCallback<int>((instrument, value, _, _) => values[instrument.Name] = value);
+        listener.SetMeasurementEventCallback<double>((instrument, value, _, _) => values[instrument.Name] = value);
+        listener.Start();
+        listener.RecordObservableInstruments();
+        return values;
     }
 
     public DataConnectorAcquisitionResults AcquireUntil(DataConnector connector, DateTime endTime, params TimeSeriesBase[] series)
