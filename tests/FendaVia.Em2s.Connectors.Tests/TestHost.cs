@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Diagnostics.Metrics;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.ExecutionHost;
@@ -14,6 +15,11 @@ public sealed class TestDataConnector : DataConnector
     public Dictionary<TimeSeriesBase, DataConnectorAcquiredDataSample<double>[]> Samples { get; } = [];
 
     public List<DataConnectorAcquisitionContextTimeSeries> Windows { get; } = [];
+
+    /// <summary>Replaces the given samples by what it returns.</summary>
+    public Func<IDataConnectorAcquisitionContext, IEnumerable<DataConnectorAcquiredDataSamples>>? Returning { get; set; }
+
+    public TraceSource? Trace { get; set; }
 
     /// <summary>Runs inside OnAcquire before the samples are returned.</summary>
     public Action<IDataConnectorAcquisitionContext>? Acquiring { get; set; }
@@ -34,10 +40,17 @@ public sealed class TestDataConnector : DataConnector
 
     protected override bool AllowsDataAcquisitionOutsideInterval => this.AllowsOutside;
 
+    protected override TraceSource TraceSource => this.Trace ?? base.TraceSource;
+
     protected override IReadOnlyList<DataConnectorAcquiredDataSamples> OnAcquire(IDataConnectorAcquisitionContext context)
     {
         this.Windows.AddRange(context.Sources);
         this.Acquiring?.Invoke(context);
+        if (this.Returning != null)
+        {
+            return this.Returning(context).ToList();
+        }
+
         return context.Sources.Where(source => this.Samples.ContainsKey(source.TimeSeries))
             .Select(source => DataConnectorAcquiredDataSamples.Create((TimeSeriesBase<double>)source.TimeSeries, this.Samples[source.TimeSeries]))
             .ToList();
