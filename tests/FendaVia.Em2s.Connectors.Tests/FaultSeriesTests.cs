@@ -57,7 +57,9 @@ public class FaultSeriesTests
     [Fact]
     public void FaultAlarmIsCreatedOnceRaisedOnFailureAndDeletedAfterASuccess()
     {
-        var connector = this.NewConnectorWithFaultSeries(TimeSpan.Zero);
+        // A failure in force since two minutes, a delay of one minute: the samples of one acquisition lie within the delay.
+        var connector = this.NewConnectorWithFaultSeries(TimeSpan.FromMinutes(1));
+        connector.ExecutionFaultTimeSeries.SaveDataSamplesAsync([DataSample.Create(DateTime.UtcNow.RoundToSeconds().AddMinutes(-2), 1.0)]).Wait();
 
         this.Acquire(connector, fails: true);
         this.Acquire(connector, fails: true);
