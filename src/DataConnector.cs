@@ -32,7 +32,7 @@ namespace FendaVia.Em2s
         /// <summary>
         /// Guards only the acquisitionInProgress check-and-set in Acquire.
         /// </summary>
-        private readonly object acquisitionLock;
+        private object acquisitionLock;
         [Obsolete("Use lastAcquisitionTime field which represents the system last acquisition time")]
         private DateTime? lastAcquisitionEndTime;
 
@@ -304,7 +304,7 @@ namespace FendaVia.Em2s
 
             // Only the flag check and set are locked, not the whole acquisition. A concurrent call
             // fails immediately instead of waiting. The flag is cleared in AcquireInternalAsync.
-            lock (this.acquisitionLock)
+            lock (LazyInitializer.EnsureInitialized(ref this.acquisitionLock))
             {
                 if (this.acquisitionInProgress)
                 {

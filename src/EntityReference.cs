@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace FendaVia.Em2s
 {
@@ -6,6 +7,8 @@ namespace FendaVia.Em2s
     /// Reference from one entity to another, by identifier and, once resolved, by instance.
     /// </summary>
     /// <typeparam name="T">Type of the referenced entity.</typeparam>
+    /// <remarks>Its data contract holds the identifier alone.</remarks>
+    [DataContract(Namespace = Constants.Core10Namespace)]
     public sealed class EntityReference<T>
         where T : EntityBase
     {
@@ -49,6 +52,7 @@ namespace FendaVia.Em2s
         /// <summary>
         /// Gets or sets the identifier of the referenced entity.
         /// </summary>
+        [DataMember]
         public Guid? Id { get; set; }
     }
 }

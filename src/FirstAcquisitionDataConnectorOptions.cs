@@ -8,9 +8,9 @@ namespace FendaVia.Em2s
         {
             if (DefaultAcquisitionStrategy == DataConnectorAcquisitionStrategy.Absolute)
             {
-                // An unspecified or local kind is relabelled as UTC without shifting the clock
-                // value.
-                DateTime absoluteAcquisitionDate = AbsoluteAcquisitionDate.Kind == DateTimeKind.Utc ? AbsoluteAcquisitionDate : DateTime.SpecifyKind(AbsoluteAcquisitionDate, DateTimeKind.Utc);
+                // A local kind is converted to UTC; an unspecified kind is relabelled as UTC without
+                // shifting the clock value.
+                DateTime absoluteAcquisitionDate = AbsoluteAcquisitionDate.Kind == DateTimeKind.Local ? AbsoluteAcquisitionDate.ToUniversalTime() : DateTime.SpecifyKind(AbsoluteAcquisitionDate, DateTimeKind.Utc);
                 return new AbsoluteDataConnectorFirstAcquisitionStrategy
                 {
                     StartTime = absoluteAcquisitionDate.RoundToSeconds()

@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
 using static FendaVia.Em2s.Tests.TestHost;
@@ -172,5 +173,27 @@ public class AcquisitionTests
         Assert.Empty(connector.Windows);
         Assert.Empty(Stored(disabled));
         Assert.Equal(ConnectorStatus.Unknown, connector.Status);
+    }
+
+    [Fact]
+    public void ConnectorRestoredFromItsDataContractAcquires()
+    {
+        var serializer = new DataContractSerializer(typeof(RestoredConnector));
+        using var stream = new MemoryStream();
+        serializer.WriteObject(stream, new RestoredConnector { Name = "Restored" });
+        stream.Position = 0;
+        var connector = (RestoredConnector)serializer.ReadObject(stream)!;
+        connector.ServiceProvider = this.host.Services;
+        var series = this.host.NewSeries(connector, "Power");
+
+        this.host.AcquireUntil(connector, Utc(1, 12), series);
+
+        Assert.Equal(ConnectorStatus.Succeeded, connector.Status);
+    }
+
+    [DataContract]
+    private sealed class RestoredConnector : DataConnector
+    {
+        protected override IReadOnlyList<DataConnectorAcquiredDataSamples> OnAcquire(IDataConnectorAcquisitionContext context) => [];
     }
 }
